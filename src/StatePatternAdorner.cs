@@ -40,8 +40,12 @@ namespace StatePatternAdorner
       ret.Content = "Select State Model";
       ret.Click += (s, e) =>
         {
-          // A cancelled dialog writes the empty string, clearing the quoted value.
-          SetStateModelPath(GetStateModelPath());
+          // A cancelled dialog gives the empty string, which leaves the quoted value as it is.
+          string path = GetStateModelPath();
+          if (path.Length > 0)
+          {
+            SetStateModelPath(path);
+          }
         };
       ret.Width = 200;
       ret.Height = 30;
@@ -107,11 +111,19 @@ namespace StatePatternAdorner
     {
       string content = GetCurrentContent();
       int idxOfTag = content.IndexOf("StatePatternModeler_StatesFile");
-      // If the marker is absent, idxOfTag is -1 and IndexOf throws; the button is shown only when
-      // the marker exists. Starts one past the first quote after the marker.
+      // The marker may have been removed since the button was shown.
+      if (idxOfTag < 0)
+      {
+        return;
+      }
+      // Starts one past the first quote after the marker.
       int startIdx = content.IndexOf("\"", idxOfTag) + 1;
-      // With no closing quote endIdx is -1, giving a negative span length.
       int endIdx = content.IndexOf("\"", startIdx);
+      // Without a pair of quotes after the marker there is no value to replace.
+      if (startIdx == 0 || endIdx < 0)
+      {
+        return;
+      }
       WriteContent(startIdx, endIdx, path);
     }
   }
